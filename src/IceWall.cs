@@ -15,9 +15,7 @@ public class IceWall : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        // Counts down by a fixed 0.01 per frame rather than by time, so the lifespan depends on
-        // frame rate.
-        life -= 0.01f;
+        life -= Time.deltaTime;
         if(life <= 0)
         {
             Destroy(this.gameObject);

@@ -1,7 +1,5 @@
 using UnityEngine;
 
-public enum ItemType { None, Bumper, SpeedUp, RangeUp, IceWall, MagneticBomb }
-
 /// <summary>
 /// A pickup that shows the icon for its type, applies its effect to the first living player that
 /// touches it, and removes itself after a random lifetime.

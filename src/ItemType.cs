@@ -5,6 +5,7 @@ using UnityEngine;
 /// </summary>
 public enum ItemType
 {
+    None,
     Bumper,
     SpeedUp,
     RangeUp,
