@@ -128,7 +128,7 @@ public class MatchTests
 
         SpriteRenderer[] blocks = game.pixelsParent.GetComponentsInChildren<SpriteRenderer>();
         Assert.Equal(3, blocks.Length);
-        Assert.Equal(new Vector3(3f, 2f, 1f).x, blocks[0].transform.localScale.x);
+        Assert.Equal(3f, blocks[0].transform.localScale.x);
         Assert.Equal(2f, blocks[0].transform.localScale.y);
         Assert.Equal(game.teamColors[0], blocks[0].color);
         Vector3 centre = Camera.main.ScreenToWorldPoint(new Vector3(11f * 5f + 2.5f, 4.5f * 5f + 2.5f, 1f));
