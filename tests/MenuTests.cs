@@ -56,6 +56,7 @@ public class MenuTests
 
             GameManager fresh = GameManager.instance;
             Assert.True(fresh != null && fresh != game);
+            Assert.True(ControllerManager.instance != null);
             Assert.Equal(1, SceneManager.GetActiveScene().buildIndex);
             Assert.Equal(1f, fresh.limitTimeSlider.value, 2);
             Assert.True(fresh.characters[2].activeSelf && !fresh.characters[3].activeSelf);
