@@ -38,7 +38,7 @@ namespace UnityEngine
             }
             foreach (MonoBehaviour script in scripts.ToArray())
             {
-                if (script.started && Runs(script))
+                if (script.started && script.Live)
                 {
                     Call(script, "Update");
                 }
@@ -137,15 +137,13 @@ namespace UnityEngine
             }
         }
 
-        static bool Runs(MonoBehaviour script) => !script.destroyed && script.enabled && script.gameObject.ActiveInHierarchy;
-
         /// <summary>
         /// Awake, then Start, for each script of an active object that has not started; again for
         /// scripts whose objects those calls activated, so each starts before its first Update.
         /// </summary>
         static void StartScripts()
         {
-            for (List<MonoBehaviour> fresh; (fresh = scripts.FindAll(script => !script.started && Runs(script))).Count > 0;)
+            for (List<MonoBehaviour> fresh; (fresh = scripts.FindAll(script => !script.started && script.Live)).Count > 0;)
             {
                 foreach (MonoBehaviour script in fresh)
                 {
@@ -157,7 +155,7 @@ namespace UnityEngine
                 }
                 foreach (MonoBehaviour script in fresh)
                 {
-                    if (Runs(script))
+                    if (script.Live)
                     {
                         script.started = true;
                         Call(script, "Start");
@@ -170,7 +168,7 @@ namespace UnityEngine
         {
             foreach (MonoBehaviour script in scripts.ToArray())
             {
-                if (script.started && Runs(script))
+                if (script.started && script.Live)
                 {
                     Call(script, "FixedUpdate");
                 }

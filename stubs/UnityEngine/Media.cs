@@ -24,7 +24,7 @@ namespace UnityEngine
             {
                 foreach (Camera camera in Engine.cameras)
                 {
-                    if (camera != null && camera.enabled && camera.gameObject.ActiveInHierarchy && camera.tag == "MainCamera")
+                    if (camera.Live && camera.tag == "MainCamera")
                     {
                         return camera;
                     }

@@ -318,6 +318,11 @@ namespace UnityEngine
     public class Behaviour : Component
     {
         public bool enabled = true;
+
+        /// <summary>
+        /// Not destroyed, enabled, and on an active object: what gets messages and is found.
+        /// </summary>
+        internal bool Live => !destroyed && enabled && gameObject.ActiveInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour

@@ -80,9 +80,7 @@ namespace UnityEngine
         {
         }
 
-        internal static bool Meets(Collider2D a, Collider2D b) => !ignored.Contains((a, b)) && Live(a) && Live(b);
-
-        static bool Live(Collider2D collider) => collider != null && collider.enabled && collider.gameObject.ActiveInHierarchy;
+        internal static bool Meets(Collider2D a, Collider2D b) => !ignored.Contains((a, b)) && !(a is null) && !(b is null) && a.Live && b.Live;
 
         internal static bool Touching(Collider2D a, Collider2D b) => touching.Contains((a, b)) || touching.Contains((b, a));
     }
