@@ -277,7 +277,7 @@ public class GameManager : MonoBehaviour
 
         GenerateItem();
         CheckTriggerBossBattle();
-        if (isBossAppeared)
+        if (isBossAppeared && bossArea.activeSelf)
         {
             CheckBossArea();
         }
@@ -687,7 +687,7 @@ public class GameManager : MonoBehaviour
             bossArea.SetActive(false);
 
             // After the boss dies its zone is cleared again. isBossAppeared stays true, so no new
-            // boss spawns.
+            // boss spawns, and the hidden zone is no longer checked.
             for (int i = bossAreaPoints[0]; i <= bossAreaPoints[1]; i++)
             {
                 for (int j = bossAreaPoints[2]; j <= bossAreaPoints[3]; j++)
@@ -730,7 +730,7 @@ public class GameManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Null entries are skipped because destroyed items are still kept in itemList.
+    /// Null entries are skipped.
     /// </summary>
     bool CheckOverlap(Vector3 pos)
     {

@@ -103,8 +103,8 @@ public class Item : MonoBehaviour
                     break;
             }
 
-            // Collection destroys the object without removing it from GameManager's itemList,
-            // unlike Remove.
+            // Like Remove, collection drops the list entry before destroying the object.
+            GameManager.instance.itemList.Remove(gameObject);
             Destroy(gameObject);
         }
     }

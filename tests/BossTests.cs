@@ -103,6 +103,12 @@ public class BossTests
         Assert.Empty(Object.FindObjectsOfType<AIEraser>());
         Assert.True(erasers[0] == null && erasers[1] == null);
         Assert.True(game.regularBGM.volume > game.bossBGM.volume);
+
+        // Repainting the cleared zone brings back no reward and no boss death.
+        FillZone(game, zone, k => game.teamColors[0]);
+        Engine.Frame();
+        Assert.False(Match.Player(0).bumperObject.activeSelf);
+        Assert.True(game.regularBGM.volume > 0.5f);
     }
 
     [Fact]

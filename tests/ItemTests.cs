@@ -50,6 +50,10 @@ public class ItemTests
             }
         }
 
+        PickUp(0, firstWave[0].GetComponent<Item>());
+        Engine.Frame();
+        Assert.DoesNotContain(firstWave[0], game.itemList);
+
         Match.Run(1f);
         Assert.True(game.itemList.Count > firstWave.Count);
         Match.Run(1f);
