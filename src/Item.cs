@@ -103,9 +103,8 @@ public class Item : MonoBehaviour
                     break;
             }
 
-            // Like Remove, collection drops the list entry before destroying the object.
-            GameManager.instance.itemList.Remove(gameObject);
-            Destroy(gameObject);
+            // Collection, like expiry, drops the list entry and destroys the object.
+            Remove();
         }
     }
 
