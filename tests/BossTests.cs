@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 10: the boss zone, its erasers and its reward.
+/// The boss zone, its erasers and its reward.
 /// </summary>
 public class BossTests
 {

@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Jobs 8 and 9: contacts reported as the physics engine would, damage, death and respawn.
+/// Contacts reported as the physics engine would, damage, death and respawn.
 /// </summary>
 public class ContactTests
 {

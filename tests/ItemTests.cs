@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Jobs 5, 6 and 7: item waves, pickups and the held items; job 15's SingleAutoDestroySound.
+/// Item waves, pickups and the held items; SingleAutoDestroySound.
 /// </summary>
 public class ItemTests
 {

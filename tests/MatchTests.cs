@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Jobs 1, 2, 3, 11 and 12: starting, moving, painting, the HUD and the end of a match.
+/// Starting, moving, painting, the HUD and the end of a match.
 /// </summary>
 public class MatchTests
 {

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Jobs 13 and 14, and training mode from job 12: pause, restart, menu, lose.
+/// Pause, restart, menu, lose, and training mode.
 /// </summary>
 public class MenuTests
 {

@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 4, the skills by character type, with the cooldown and the refusals; job 15's AutoDestroy.
+/// The skills by character type, with the cooldown and the refusals; AutoDestroy.
 /// Slot 0 dashes (keyboard), 1 strikes (keypad), 2 throws a teleport ball (joystick 1) and 3 fires
 /// a laser (joystick 2).
 /// </summary>
