@@ -707,15 +707,14 @@ public class GameManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Tests a screen-pixel position against the zone plus a 2-cell margin. Its local startPoint
-    /// holds the x bounds and endPoint holds the y bounds.
+    /// Tests a screen-pixel position against the zone plus a 2-cell margin.
     /// </summary>
     bool IsInBossArea(Vector3 pos)
     {
-        Vector3 startPoint = new Vector3((bossAreaPoints[0] - 2) * 5, (bossAreaPoints[1] + 2) * 5);
-        Vector3 endPoint = new Vector3((bossAreaPoints[2] - 2) * 5, (bossAreaPoints[3] + 2) * 5);
-        if (pos.x <= startPoint.y && pos.x >= startPoint.x &&
-            pos.y >= endPoint.x && pos.y <= endPoint.y)
+        Vector3 xBounds = new Vector3((bossAreaPoints[0] - 2) * 5, (bossAreaPoints[1] + 2) * 5);
+        Vector3 yBounds = new Vector3((bossAreaPoints[2] - 2) * 5, (bossAreaPoints[3] + 2) * 5);
+        if (pos.x <= xBounds.y && pos.x >= xBounds.x &&
+            pos.y >= yBounds.x && pos.y <= yBounds.y)
         {
             return true;
         }
