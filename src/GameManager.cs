@@ -799,20 +799,20 @@ public class GameManager : MonoBehaviour
     void CheckTriggerBossBattle()
     {
         int total = 0;
-        int c = 0;
+        int paintedCount = 0;
         for (int i = (int)startPoint.x; i < (int)endPoint.x; i++)
         {
             for (int j = (int)startPoint.y; j < (int)endPoint.y; j++)
             {
                 if(colorList[i,j].a != 0)
                 {
-                    c++;
+                    paintedCount++;
                 }
                 total++;
             }
         }
 
-        if((float)c / total > bossAppearRatio && !isBossAppeared)
+        if((float)paintedCount / total > bossAppearRatio && !isBossAppeared)
         {
             GenerateBossArea();
             isBossAppeared = true;
@@ -828,7 +828,7 @@ public class GameManager : MonoBehaviour
         int[] colorCount = new int[4];
         bool[] participants = new bool[4];
         int total = 0;
-        int c = 0;
+        int paintedCount = 0;
         for (int i = (int)startPoint.x; i < (int)endPoint.x; i++)
         {
             for (int j = (int)startPoint.y; j < (int)endPoint.y; j++)
@@ -842,7 +842,7 @@ public class GameManager : MonoBehaviour
                             colorCount[k]++;
                         }
                     }
-                    c++;
+                    paintedCount++;
                 }
                 total++;
             }
@@ -896,8 +896,8 @@ public class GameManager : MonoBehaviour
             if (participants[i])
             {
                 // Rounds to two decimals: 0.123456 becomes 1234.56, rounds to 1235, and becomes
-                // 12.35. If nothing is painted, c is 0 and this gives NaN.
-                float percent = (float)colorCount[i] / (float)c;
+                // 12.35. If nothing is painted, paintedCount is 0 and this gives NaN.
+                float percent = (float)colorCount[i] / (float)paintedCount;
                 percent = Mathf.Round(percent * 10000f);
                 percent /= 100f;
 
