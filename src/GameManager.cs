@@ -347,9 +347,8 @@ public class GameManager : MonoBehaviour
 
                     if (pixelIndex >= unitList.Count)
                     {
-                        GameObject temp =
-                            Instantiate(pixelPrefab, transform.position, transform.rotation, pixelsParent);
-                        unitList.Add(temp);
+                        unitList.Add(
+                            Instantiate(pixelPrefab, transform.position, transform.rotation, pixelsParent));
                     }
 
                     unitList[pixelIndex].SetActive(true);
@@ -454,9 +453,8 @@ public class GameManager : MonoBehaviour
 
                     if (pixelIndex >= unitList.Count)
                     {
-                        GameObject temp =
-                            Instantiate(pixelPrefab, transform.position, transform.rotation, pixelsParent);
-                        unitList.Add(temp);
+                        unitList.Add(
+                            Instantiate(pixelPrefab, transform.position, transform.rotation, pixelsParent));
                     }
 
                     unitList[pixelIndex].SetActive(true);
@@ -897,7 +895,7 @@ public class GameManager : MonoBehaviour
             {
                 // Rounds to two decimals: 0.123456 becomes 1234.56, rounds to 1235, and becomes
                 // 12.35. If nothing is painted, paintedCount is 0 and this gives NaN.
-                float percent = (float)colorCount[i] / (float)paintedCount;
+                float percent = (float)colorCount[i] / paintedCount;
                 percent = Mathf.Round(percent * 10000f);
                 percent /= 100f;
 

@@ -132,8 +132,7 @@ public class PlayerController : MonoBehaviour
         // mappings; this pairing depends on how the joystick axes are set up in the Input Manager.
         // Normalizing makes any non-zero tilt full speed, for example (0.2, 0.1) becomes about
         // (0.89, 0.45), and zero stays zero.
-        Vector2 dir = new Vector2(ver, hor).normalized;
-        moveDir = dir;
+        moveDir = new Vector2(ver, hor).normalized;
     }
 
     void Contoller2KeyMapping()
@@ -167,8 +166,7 @@ public class PlayerController : MonoBehaviour
 
         var hor = Input.GetAxis("Horizontal2");
         var ver = Input.GetAxis("Vertical2");
-        Vector2 dir = new Vector2(ver, hor).normalized;
-        moveDir = dir;
+        moveDir = new Vector2(ver, hor).normalized;
     }
 
     void Contoller3KeyMapping()
@@ -202,8 +200,7 @@ public class PlayerController : MonoBehaviour
 
         var hor = Input.GetAxis("Horizontal3");
         var ver = Input.GetAxis("Vertical3");
-        Vector2 dir = new Vector2(ver, hor).normalized;
-        moveDir = dir;
+        moveDir = new Vector2(ver, hor).normalized;
     }
 
     void Contoller4KeyMapping()
@@ -237,8 +234,7 @@ public class PlayerController : MonoBehaviour
 
         var hor = Input.GetAxis("Horizontal4");
         var ver = Input.GetAxis("Vertical4");
-        Vector2 dir = new Vector2(ver, hor).normalized;
-        moveDir = dir;
+        moveDir = new Vector2(ver, hor).normalized;
 
     }
 
@@ -273,8 +269,7 @@ public class PlayerController : MonoBehaviour
 
         var hor = Input.GetAxis("Horizontal5");
         var ver = Input.GetAxis("Vertical5");
-        Vector2 dir = new Vector2(ver, hor).normalized;
-        moveDir = dir;
+        moveDir = new Vector2(ver, hor).normalized;
     }
 
     void Contoller6KeyMapping()
@@ -308,8 +303,7 @@ public class PlayerController : MonoBehaviour
 
         var hor = Input.GetAxis("Horizontal6");
         var ver = Input.GetAxis("Vertical6");
-        Vector2 dir = new Vector2(ver, hor).normalized;
-        moveDir = dir;
+        moveDir = new Vector2(ver, hor).normalized;
     }
 
     /// <summary>
@@ -342,8 +336,7 @@ public class PlayerController : MonoBehaviour
         var ver = Input.GetAxis("Vertical7");
         // Keyboard axes are used as (horizontal, vertical) without the swap applied to the
         // joysticks.
-        Vector2 dir = new Vector2(hor, ver).normalized;
-        moveDir = dir;
+        moveDir = new Vector2(hor, ver).normalized;
     }
 
     /// <summary>
@@ -373,7 +366,6 @@ public class PlayerController : MonoBehaviour
 
         var hor = Input.GetAxis("Horizontal8");
         var ver = Input.GetAxis("Vertical8");
-        Vector2 dir = new Vector2(hor, ver).normalized;
-        moveDir = dir;
+        moveDir = new Vector2(hor, ver).normalized;
     }
 }

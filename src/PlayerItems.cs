@@ -68,8 +68,7 @@ public class PlayerItems : MonoBehaviour
 
         // IgnoreCollision affects only objects that exist now; AI erasers or characters created
         // after the throw will still collide with this bomb.
-        var aiColliders = FindObjectsOfType<AIEraser>();
-        foreach(var ai in aiColliders)
+        foreach(var ai in FindObjectsOfType<AIEraser>())
         {
             Physics2D.IgnoreCollision(ai.GetComponent<Collider2D>(), bomb.GetComponent<Collider2D>());
         }
