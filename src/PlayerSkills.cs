@@ -135,7 +135,7 @@ public class PlayerSkills : MonoBehaviour
                 direction = -Mathf.Acos(Vector2.Dot(shootDir, new Vector2(1, 0)));
             }
             // Radians to degrees for Euler, e.g. direction pi/2 gives 90, pointing straight up.
-            GameObject g = Instantiate(laserPerfab, transform.position + lasetShootPosOffset, Quaternion.Euler(0, 0, direction * 180 / Mathf.PI));
+            GameObject g = Instantiate(laserPerfab, transform.position + lasetShootPosOffset, Quaternion.Euler(0, 0, direction * Mathf.Rad2Deg));
             Collider2D[] hostColliders = GetComponentsInChildren<Collider2D>();
             foreach (var item in hostColliders)
             {
