@@ -189,8 +189,7 @@ public class PlayerSkills : MonoBehaviour
                 }
             }
 
-            AIEraser[] aiPlayers = FindObjectsOfType<AIEraser>();
-            foreach (AIEraser aIEraser in aiPlayers)
+            foreach (AIEraser aIEraser in FindObjectsOfType<AIEraser>())
             {
                 Physics2D.IgnoreCollision(aIEraser.GetComponent<Collider2D>(), teleBall.GetComponent<Collider2D>());
             }
